@@ -127,6 +127,7 @@ public class Stage10 : Stage {
             yield return Msg("什、什么？", girlKao, NewNovelScreenMgr.FaceType.Right);
             yield return Msg("没、没想到勇者居然喜欢的是我……", girlKao, NewNovelScreenMgr.FaceType.Right);
             yield return Msg("恕我礼数不周，还请多指教。", girlKao, NewNovelScreenMgr.FaceType.Right);
+            yield return BlackoutGameOver(stageScreenMgr, Ends.EndType.KEKKON, GameOverKekkon());
             yield break;
         }
 

@@ -339,6 +339,15 @@ public class Stage2 : Stage {
         Novel(ClickGedoku());
     }
 
+    IEnumerator ClickPaint() {
+        yield return GetItem(paintDef);
+        gotPaint = true;
+    }
+
+    public void OnClickPaint() {
+        Novel(ClickPaint());
+    }
+
     public void OnDropPaintAtPoisonSlime(Image slime) {
         bool used = stageScreenMgr.UseItem(paintDef.itemName, false);
         if (!used) {

@@ -189,6 +189,7 @@ public class Stage9 : Stage
             yield return Msg("反正这样下去村子也会毁灭，奇稻田也会被当做祭品吃掉……就随你的便吧？", murabitoKao, NewNovelScreenMgr.FaceType.Right, true);
             yield return Msg("给老子闭嘴！！", takeruKao, NewNovelScreenMgr.FaceType.Left, true);
             yield return Msg("呜……抱歉。", murabitoKao, NewNovelScreenMgr.FaceType.Right, true);
+            yield return BlackoutGameOver(stageScreenMgr, Ends.EndType.HITOJICHI, GameOverHitojichi());
         }
         else
         {
@@ -299,6 +300,7 @@ public class Stage9 : Stage
 
         if (selectedOptionIndex == 0)
         {
+            yield return BlackoutGameOver(stageScreenMgr, Ends.EndType.TAKERU_YES, GameOverTakeruYes());
             yield break;
         }
     }

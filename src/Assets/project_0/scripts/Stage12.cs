@@ -267,6 +267,7 @@ public class Stage12 : Stage {
 			yield return Sitagau();
 			yield break;
 		} else if (selectedOptionIndex == 1) {
+			yield return BlackoutGameOver(stageScreenMgr, Ends.EndType.NIGERU, GameOverNigeru());
 			yield break;
 		}
 
