@@ -20,7 +20,7 @@ public abstract class Play : IDisposable
     }
 
     protected string Start(int stage) {
-        return Do("stage " + stage);
+        return Run("stage " + stage);
     }
 
     protected string Do(string line) {
