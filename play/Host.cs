@@ -69,10 +69,8 @@ public class Host : IDisposable
             error = Drop(words[1], "OnDrop" + words[2], words.Last());
         } else if (words[0] == "view" && words.Length == 2 && int.TryParse(words[1], out number)) {
             error = View(number);
-        } else if (words[0] == "stage" && words.Length == 2 && int.TryParse(words[1], out number) && number >= 1 && number <= screen.stages.Length) {
-            screen.StartStage(number);
-            started = true;
-            error = null;
+        } else if (words[0] == "stage" && words.Length == 2 && int.TryParse(words[1], out number)) {
+            error = StartStage(number);
         } else {
             error = "unknown command: " + line;
         }
@@ -89,6 +87,15 @@ public class Host : IDisposable
         UnityEngine.Object.Destroy(root);
     }
 
+    string StartStage(int number) {
+        if (number < 1 || number > screen.stages.Length) {
+            return "no stage " + number;
+        }
+        screen.StartStage(number);
+        started = true;
+        return null;
+    }
+
     string Tap() {
         if (screen.endPanel.activeSelf) {
             screen.OnClickEndPanel();
@@ -98,7 +105,7 @@ public class Host : IDisposable
             started = true;
         } else if (screen.newOpPanelRoot.activeSelf) {
             screen.OnClickNewOpPanel();
-        } else if (novel.gameObject.activeSelf) {
+        } else if (novel.gameObject.activeSelf && !novel.optionPanel.activeSelf) {
             novel.OnClickNovel();
         } else {
             return "nothing to tap";

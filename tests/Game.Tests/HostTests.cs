@@ -9,7 +9,7 @@ public class HostTests : Play
         Run("click Take");
         var before = host.Screen();
         Assert.Equal("unknown command: jump", Do("jump"));
-        Assert.Equal("unknown command: stage 13", Do("stage 13"));
+        Assert.Equal("no stage 13", Do("stage 13"));
         Assert.Equal("unknown name: Nobody", Do("click Nobody"));
         Assert.Equal("unknown name: Nobody", Do("drop TakeDef Nobody"));
         Assert.Equal("no item Coin", Do("drop Coin Hime"));

@@ -1,3 +1,4 @@
+using UnityEngine.UI;
 using Xunit;
 
 public class Stage10To11Tests : Play
@@ -18,6 +19,7 @@ public class Stage10To11Tests : Play
         Start(11);
         Run("click Maken", "1");
         Assert.Contains("END: WAIBAN_MAKERU", screen);
+        Assert.Equal(1f, host.screen.alphaFilter.GetComponent<Image>().color.a);
         Run("", "click Maken", "2", "1");
         Assert.DoesNotContain("STAGE CLEAR", screen);
         Run("click Maken", "2", "2");

@@ -29,7 +29,7 @@ public class Stage7To9Tests : Play
     }
 
     [Fact]
-    public void Stage8TheDirtySwordIsRefusedUntilTheMaidIsThanked() {
+    public void Stage8TheMaidCleansTheSwordOnlyOnceThanked() {
         Start(8);
         Run("click Ken", "click Maid", "1", "drop kitanaiKenDef Maid");
         Assert.EndsWith("items: ", screen);
