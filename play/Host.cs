@@ -13,7 +13,6 @@ public class Host : IDisposable
     const float SecondsPerCommand = 20f;
 
     public readonly GameObject root;
-    public readonly App app;
     public readonly StageScreenMgr screen;
     public readonly NewNovelScreenMgr novel;
     bool started;
@@ -21,7 +20,7 @@ public class Host : IDisposable
     public Host() {
         root = new GameObject("Canvas");
         root.SetActive(false);
-        app = Add<App>(root.transform, "App");
+        Add<App>(root.transform, "App");
         screen = Add<StageScreenMgr>(root.transform, "StageScreen");
         novel = Add<NewNovelScreenMgr>(root.transform, "NovelScreen");
         novel.optionLabels = Enumerable.Range(1, 4).Select(i => Placeholder(novel.optionPanel.transform, "Option" + i, typeof(Text)).GetComponent<Text>()).ToArray();
@@ -64,11 +63,11 @@ public class Host : IDisposable
         } else if (words.Length == 1 && int.TryParse(words[0], out number)) {
             error = Choose(number);
         } else if (words[0] == "click" && (words.Length == 2 || words.Length == 3)) {
-            error = Call("OnClick" + words[1], words.Last(), null);
+            error = Busy() ?? Call("OnClick", words[1], words.Last(), null);
         } else if (words[0] == "drop" && (words.Length == 3 || words.Length == 4)) {
-            error = Drop(words[1], "OnDrop" + words[2], words.Last());
+            error = Busy() ?? Drop(words[1], words[2], words.Last());
         } else if (words[0] == "view" && words.Length == 2 && int.TryParse(words[1], out number)) {
-            error = View(number);
+            error = Busy() ?? View(number);
         } else if (words[0] == "stage" && words.Length == 2 && int.TryParse(words[1], out number)) {
             error = StartStage(number);
         } else {
@@ -122,32 +121,23 @@ public class Host : IDisposable
     }
 
     string View(int index) {
-        if (Busy() != null) {
-            return Busy();
-        }
         screen.ChangeView(index);
         return null;
     }
 
-    string Drop(string itemName, string method, string objName) {
-        if (Busy() != null) {
-            return Busy();
-        }
+    string Drop(string itemName, string name, string objName) {
         var item = screen.hideInNovel.GetComponentsInChildren<Draggable>(false).Concat(stage.GetComponentsInChildren<Draggable>(false)).FirstOrDefault(d => d.name == itemName);
         if (item == null) {
             return "no item " + itemName;
         }
-        return Call(method, objName, item);
+        return Call("OnDrop", name, objName, item);
     }
 
     // Calls the stage's handler, while the item is dragged if there is one; the object is what the handler is passed.
-    string Call(string method, string objName, Draggable item) {
-        if (Busy() != null) {
-            return Busy();
-        }
-        var handler = stage.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance);
+    string Call(string prefix, string name, string objName, Draggable item) {
+        var handler = stage.GetType().GetMethod(prefix + name, BindingFlags.Public | BindingFlags.Instance);
         if (handler == null) {
-            return "unknown name: " + method.Substring(method.StartsWith("OnClick") ? 7 : 6);
+            return "unknown name: " + name;
         }
         var args = new object[handler.GetParameters().Length];
         if (args.Length > 0) {
