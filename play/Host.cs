@@ -1,5 +1,6 @@
 // The example host: builds in code the objects that the Unity scene would hold, runs the frames and plays typed commands.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -11,6 +12,12 @@ public class Host : IDisposable
 {
     const float Frame = 0.05f;
     const float SecondsPerCommand = 20f;
+
+    // The scene's wiring of the handlers whose object the scripts name otherwise.
+    static readonly Dictionary<string, string> objectNames = new Dictionary<string, string> {
+        { "OnClickTake", "Takee" }, { "OnClickShimi", "kuroshimi" }, { "OnDropzonnbi", "zonbii" },
+        { "OnClickReizouko", "MaeReizouko" }, { "OnClickOnnaKishi", "onnnaKishi" }, { "OnClickShouryaku", "skipBtn" },
+    };
 
     public readonly GameObject root;
     public readonly StageScreenMgr screen;
@@ -139,6 +146,12 @@ public class Host : IDisposable
         if (handler == null) {
             return "unknown name: " + name;
         }
+        string objectName;
+        var wired = stage.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => string.Equals(t.name, objectNames.TryGetValue(handler.Name, out objectName) ? objectName : name, StringComparison.OrdinalIgnoreCase));
+        var button = wired != null ? wired.GetComponent<Button>() : null;
+        if (wired != null && (!wired.gameObject.activeInHierarchy || (button != null && !button.enabled))) {
+            return "no " + name + " here";
+        }
         var args = new object[handler.GetParameters().Length];
         if (args.Length > 0) {
             var target = stage.GetComponentsInChildren<Transform>(false).FirstOrDefault(t => t.name == objName);
@@ -161,13 +174,16 @@ public class Host : IDisposable
         return null;
     }
 
-    // The stage takes no clicks while no stage plays or a message or panel is up.
+    // The stage takes no clicks while no stage plays, the filter covers the screen or a message or panel is up.
     string Busy() {
         if (stage == null) {
             return "no stage is playing";
         }
         if (novel.gameObject.activeSelf || screen.clearPanel.activeSelf || screen.endPanel.activeSelf || screen.newOpPanelRoot.activeSelf) {
             return "tap or choose first";
+        }
+        if (screen.alphaFilter.activeSelf) {
+            return "the screen is covered";
         }
         return null;
     }

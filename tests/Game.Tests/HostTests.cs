@@ -25,4 +25,14 @@ public class HostTests : Play
         Run("");
         Assert.DoesNotContain("TakeDef", host.Screen());
     }
+
+    [Fact]
+    public void AHiddenThingTakesNoTapUntilTheStageRestarts() {
+        Start(5);
+        Run("click Take");
+        Assert.Equal("no Take here", Do("click Take"));
+        Assert.EndsWith("items: TakeDef", host.Screen());
+        Run("stage 5", "click Take");
+        Assert.EndsWith("items: TakeDef", screen);
+    }
 }

@@ -16,6 +16,7 @@ public class Stage7To9Tests : Play
         Run("3", "1", "drop MonsterDef yuusha");
         Assert.Contains("shown: EndPanel", screen);
         Assert.Contains("shown: ReviewPanel", screen);
+        Assert.Equal("the screen is covered", Do("click Higaisha"));
     }
 
     [Fact]
