@@ -147,7 +147,10 @@ public class Host : IDisposable
             return "unknown name: " + name;
         }
         string objectName;
-        var wired = stage.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => string.Equals(t.name, objectNames.TryGetValue(handler.Name, out objectName) ? objectName : name, StringComparison.OrdinalIgnoreCase));
+        if (!objectNames.TryGetValue(handler.Name, out objectName)) {
+            objectName = name;
+        }
+        var wired = stage.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => string.Equals(t.name, objectName, StringComparison.OrdinalIgnoreCase));
         var button = wired != null ? wired.GetComponent<Button>() : null;
         if (wired != null && (!wired.gameObject.activeInHierarchy || (button != null && !button.enabled))) {
             return "no " + name + " here";
