@@ -43,7 +43,7 @@ public class Stage11 : Stage {
 
         HideMsgPanel();
         if (selectedOptionIndex == 0) {
-            yield return Msg("虽然不想对老人家动手，但这也是为了正义！！不好意思了我会赢的！！", yuushaKao, NewNovelScreenMgr.FaceType.Right);
+            yield return Msg("虽然不想对老人家动手，但这也是为了正义！！不好意思了我会赢的！！", yuushaKao, NewNovelScreenMgr.FaceType.Left);
             yield return BlackoutGameOver(stageScreenMgr, Ends.EndType.WAIBAN_MAKERU, GameOverWaibanMakeru());
             yield break;
         }

@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +26,19 @@ public class Stage3To6Tests : Play
         Assert.False(stage.Netyan.activeSelf);
         Run("click game");
         Assert.Contains("STAGE CLEAR", screen);
+    }
+
+    // Unity attaches a script to the scene only from the file named after its class.
+    [Fact]
+    public void EveryStageScriptIsInAFileNamedAfterItsClass() {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "src", "Game.csproj"))) {
+            dir = dir.Parent;
+        }
+        var files = Directory.GetFiles(Path.Combine(dir.FullName, "src"), "*.cs", SearchOption.AllDirectories).Select(Path.GetFileNameWithoutExtension);
+        foreach (var type in typeof(Stage).Assembly.GetTypes().Where(t => typeof(Stage).IsAssignableFrom(t))) {
+            Assert.Contains(type.Name, files);
+        }
     }
 
     [Fact]

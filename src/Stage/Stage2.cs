@@ -56,6 +56,7 @@ public class Stage2 : Stage {
         kaiwaflg = 0;
 
         gomibako.enabled=true;
+        tegami.SetActive(true);
         netyan.SetActive(true);
         haha.SetActive(true);
         tantei.SetActive(true);

@@ -87,7 +87,7 @@ public class Stage4 : Stage {
             yield return Msg("你明显拿了的样子。",bokuKao, NewNovelScreenMgr.FaceType.Left, true);
             yield return Msg("你……这就太过分了。",netyanKao, NewNovelScreenMgr.FaceType.Right, true);
             yield return Msg("好了，反省了的话就交出游戏机！",bokuKao, NewNovelScreenMgr.FaceType.Left, true);
-            yield return Msg("没藏啊！你说我藏了倒是拿出证据来啊！",netyanKao, NewNovelScreenMgr.FaceType.Left, true);
+            yield return Msg("没藏啊！你说我藏了倒是拿出证据来啊！",netyanKao, NewNovelScreenMgr.FaceType.Right, true);
             yield break;
         }
 
