@@ -35,7 +35,7 @@ public class Stage3To6Tests : Play
         while (!File.Exists(Path.Combine(dir.FullName, "src", "Game.csproj"))) {
             dir = dir.Parent;
         }
-        var files = Directory.GetFiles(Path.Combine(dir.FullName, "src"), "*.cs", SearchOption.AllDirectories).Select(Path.GetFileNameWithoutExtension);
+        var files = Directory.GetFiles(Path.Combine(dir.FullName, "src"), "*.cs", SearchOption.AllDirectories).Select(Path.GetFileNameWithoutExtension).ToArray();
         foreach (var type in typeof(Stage).Assembly.GetTypes().Where(t => typeof(Stage).IsAssignableFrom(t))) {
             Assert.Contains(type.Name, files);
         }
