@@ -294,7 +294,7 @@ public class Stage2 : Stage {
         App.instance.PlaySE(App.instance.poisonSE);
         Image filterImage = stageScreenMgr.alphaFilter.GetComponent<Image>();
         filterImage.gameObject.SetActive(true);
-        filterImage.color = (Color32)new Color32(0, 128, 0, 255);
+        filterImage.color = new Color32(0, 128, 0, 255);
         Sequence seq = DOTween.Sequence();
         seq.Append(filterImage.DOFade(0.4f, 0.25f));
         seq.Join(transform.GetComponent<RectTransform>().DOShakePosition(0.5f, 20f, 10, 90, false, true));

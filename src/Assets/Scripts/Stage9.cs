@@ -1,4 +1,5 @@
 using DG.Tweening;
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -51,7 +52,7 @@ public class Stage9 : Stage
         }
         else
         {
-            orochi.anchoredPosition = new Vector2(orochi.anchoredPosition.x, (float)originalOrochiY);
+            orochi.anchoredPosition = new Vector2(orochi.anchoredPosition.x, originalOrochiY.Value);
         }
 
         if (originalEventKushinaY == null)
@@ -60,7 +61,7 @@ public class Stage9 : Stage
         }
         else
         {
-            eventKushina.anchoredPosition = new Vector2(eventKushina.anchoredPosition.x, (float)originalEventKushinaY);
+            eventKushina.anchoredPosition = new Vector2(eventKushina.anchoredPosition.x, originalEventKushinaY.Value);
         }
 
         if (originalEventTakeruX == null)
@@ -69,7 +70,7 @@ public class Stage9 : Stage
         }
         else
         {
-            eventTakeru.anchoredPosition = new Vector2((float)originalEventTakeruX, eventTakeru.anchoredPosition.y);
+            eventTakeru.anchoredPosition = new Vector2(originalEventTakeruX.Value, eventTakeru.anchoredPosition.y);
         }
 
         Globals.SetAlpha(orochi.GetComponent<Image>(), 1f);
@@ -104,7 +105,7 @@ public class Stage9 : Stage
         Novel(ClickSontyou());
     }
 
-    private System.Collections.IEnumerator ClickSontyou()
+    private IEnumerator ClickSontyou()
     {
         yield return Msg("你是勇者吗？来村子有什么事？", sontyouKao, NewNovelScreenMgr.FaceType.Right, false);
         yield return Options("不要再献上祭品了");
@@ -119,7 +120,7 @@ public class Stage9 : Stage
         Novel(DropSontyou());
     }
 
-    private System.Collections.IEnumerator DropSontyou()
+    private IEnumerator DropSontyou()
     {
         bool use = stageScreenMgr.UseItem(sinjitsunoKagamiDef.itemName, true);
         if (!use)
@@ -144,7 +145,7 @@ public class Stage9 : Stage
         filterImage.gameObject.SetActive(true);
         Sequence seq = DOTween.Sequence();
         seq.Append(filterImage.DOFade(1f, 1f));
-        seq.AppendCallback(delegate ()
+        seq.AppendCallback(() =>
         {
             orochiEvent.SetActive(true);
         });
@@ -200,7 +201,7 @@ public class Stage9 : Stage
             filterImage.color = new Color32(255, 255, 255, 0);
             seq = DOTween.Sequence();
             seq.AppendInterval(0.25f);
-            seq.AppendCallback(delegate ()
+            seq.AppendCallback(() =>
             {
                 App.instance.PlaySE(App.instance.takeruKakuseiSE);
             });
@@ -222,7 +223,7 @@ public class Stage9 : Stage
             yield return Seq(seq);
             yield return Msg("武尊的剑闪闪发光，在千钧一发之际将大蛇伸向奇稻田的触手弹飞！！", null, NewNovelScreenMgr.FaceType.None, true);
             seq = DOTween.Sequence();
-            seq.Append(orochi.DOLocalMoveY((float)originalOrochiY, 1f));
+            seq.Append(orochi.DOLocalMoveY(originalOrochiY.Value, 1f));
             yield return Seq(seq);
             yield return Msg("这、这个臭小鬼……", orochiKao, NewNovelScreenMgr.FaceType.Right, true);
             yield return new WaitForSeconds(0.5f);
@@ -267,7 +268,7 @@ public class Stage9 : Stage
         }
     }
 
-    private System.Collections.IEnumerator GameOverHitojichi()
+    private IEnumerator GameOverHitojichi()
     {
         yield return Msg("奇稻田被大蛇当做人质，勇者手足无措，惨败于大蛇手下……", null, NewNovelScreenMgr.FaceType.None, true);
         yield return Msg("然后，大蛇再次支配了村子。", null, NewNovelScreenMgr.FaceType.None, true);
@@ -280,7 +281,7 @@ public class Stage9 : Stage
         Novel(ClickKen());
     }
 
-    private System.Collections.IEnumerator ClickKen()
+    private IEnumerator ClickKen()
     {
         ken.SetActive(false);
         yield return GetItem(kenDef);
@@ -291,7 +292,7 @@ public class Stage9 : Stage
         Novel(ClickTakeru());
     }
 
-    private System.Collections.IEnumerator ClickTakeru()
+    private IEnumerator ClickTakeru()
     {
         yield return Msg("姐姐！！我绝不会让你成为祭品！！", takeruKao, NewNovelScreenMgr.FaceType.Right, true);
         yield return Msg("你是勇者吗！？如果是勇者的话，就拜托你打倒大蛇吧！", takeruKao, NewNovelScreenMgr.FaceType.Right, false);
@@ -305,7 +306,7 @@ public class Stage9 : Stage
         }
     }
 
-    private System.Collections.IEnumerator GameOverTakeruYes()
+    private IEnumerator GameOverTakeruYes()
     {
         yield return Msg("勇者接受了武尊的请求，击退了前来索取祭品的大蛇……", null, NewNovelScreenMgr.FaceType.None, true);
         yield return Msg("但是，村子因此每年都颗粒无收……村民们迁怒于奇稻田，将她卖给了贵族做奴隶。", null, NewNovelScreenMgr.FaceType.None, true);
@@ -319,7 +320,7 @@ public class Stage9 : Stage
         Novel(DropTakeru());
     }
 
-    private System.Collections.IEnumerator DropTakeru()
+    private IEnumerator DropTakeru()
     {
         if (kenWatashita)
         {
@@ -343,7 +344,7 @@ public class Stage9 : Stage
         Novel(ClickKushina());
     }
 
-    private System.Collections.IEnumerator ClickKushina()
+    private IEnumerator ClickKushina()
     {
         yield return Msg("虽然有点害怕，但是为了大家……", kushinaKao, NewNovelScreenMgr.FaceType.Right, true);
         yield return Msg("但是，我唯一不放心的就是要留下我的弟弟武尊孤独一人了……", kushinaKao, NewNovelScreenMgr.FaceType.Right, true);
@@ -354,7 +355,7 @@ public class Stage9 : Stage
         Novel(ClickNondakure());
     }
 
-    private System.Collections.IEnumerator ClickNondakure()
+    private IEnumerator ClickNondakure()
     {
         if (kagamiOmoidashita)
         {
