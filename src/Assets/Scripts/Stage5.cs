@@ -127,8 +127,8 @@ public class Stage5 : Stage
 
 	IEnumerator Droptakenoko ()
 	{
-		bool Take2 = stageScreenMgr.UseItem(TakeDef.itemName);
-		if(Take2) 
+		bool Take = stageScreenMgr.UseItem(TakeDef.itemName);
+		if(Take) 
 		{
 			yield return Msg ("那是……什么笋？", takenokoKao, NewNovelScreenMgr.FaceType.Left, true);
 			yield return Msg ("这是犯罪时使用的竹子。能把竹子带进蘑菇乐园的只有竹笋你！", tanteiKao, NewNovelScreenMgr.FaceType.Right, true);

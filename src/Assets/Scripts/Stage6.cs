@@ -115,8 +115,8 @@ public class Stage6 : Stage
 
 	IEnumerator DropOnna ()
 	{
-		bool Otoko = stageScreenMgr.UseItem(SeisuiDef.itemName);
-		if(Otoko) 
+		bool Onna = stageScreenMgr.UseItem(SeisuiDef.itemName);
+		if(Onna) 
 		{
 			yield return Msg ("你做什么啊！！衣服都湿了！！这是性骚扰！！", onnaKao, NewNovelScreenMgr.FaceType.Left, true);
 			yield return Msg ("被骂了！！");
@@ -130,8 +130,8 @@ public class Stage6 : Stage
 
 	IEnumerator Dropzonnbi ()
 	{
-		bool Otoko = stageScreenMgr.UseItem(SeisuiDef.itemName);
-		if(Otoko) 
+		bool Zonnbi = stageScreenMgr.UseItem(SeisuiDef.itemName);
+		if(Zonnbi) 
 		{
 			App.instance.PlaySE (App.instance.seisuiSE);
 			yield return Msg ("唔噢噢噢！！！", zonnbiKao, NewNovelScreenMgr.FaceType.Left, true);

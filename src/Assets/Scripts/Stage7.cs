@@ -187,8 +187,8 @@ public class Stage7 : Stage
 
 	IEnumerator Dropyuusha ()
 	{
-		bool Monsastr = stageScreenMgr.UseItem(MonsterDef.itemName);
-		if (Monsastr) 
+		bool useMonster = stageScreenMgr.UseItem(MonsterDef.itemName);
+		if (useMonster) 
 		{
 			yield return Msg ("勇者，你和这位战斗的时候使用了草药吧？", tanteiKao, NewNovelScreenMgr.FaceType.Left, true);
 			yield return Msg ("为、为什么复活了啊！！混账！！居然会暴露！", yuushaKao, NewNovelScreenMgr.FaceType.Right, true);
